@@ -1,0 +1,6 @@
+public class BrakesPowerup : Powerup {
+    public override void DoPower() {
+        GameController.nBrake += GameController.me.brakePowerInc;
+        base.DoPower();
+    }
+}

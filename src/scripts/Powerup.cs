@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Powerup : MonoBehaviour {
+    public virtual void DoPower() { }
+}
