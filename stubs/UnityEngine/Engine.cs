@@ -43,6 +43,8 @@ namespace UnityEngine {
                     coroutines.Remove(c);
 
             Send("LateUpdate");
+            if(GUI.click != null)
+                Send("OnGUI"); // the click's own event, before the repaint, as in Unity
             GUI.lines.Clear();
             Send("OnGUI");
             GUI.click = null;
