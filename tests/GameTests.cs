@@ -19,6 +19,8 @@ public class GameTests {
 
     private static GameObject[] InPlay(string name) { return Engine.objects.Where(o => o.name == name && o.active).ToArray(); }
 
+    private static float Score() { return float.Parse(GUI.lines[0].Split("Score: ")[1]); }
+
     private static void Begin() {
         Program.Play("space");
         Program.Play("200");
@@ -151,6 +153,23 @@ public class GameTests {
         Program.Play("60 space");
         Program.Play("1");
         Assert.Equal("GiveUp", GUI.lines.Last());
+    }
+
+    [Fact]
+    public void TheScoreGrowsWhileTheRoundIsOnRisesWithAnAppleAndACrashHalvesIt() {
+        Begin();
+        float begun = Score();
+        Program.Play("50");
+        Assert.True(Score() > begun);
+        float before = Score();
+        InPlay("Apple(Clone)")[0].transform.position = Player.position;
+        Program.Play("2");
+        Assert.InRange(Score() - before, 1, 1.1f);
+        float last = Score();
+        Face(InPlay("Field Piece(Clone)")[0].transform);
+        Program.Play("1");
+        Assert.Equal("Crashed", GUI.lines.Last());
+        Assert.InRange(Score(), last / 2 - 0.01f, last / 2 + 0.01f);
     }
 
     [Fact]

@@ -198,10 +198,10 @@ public class GameController : MonoBehaviour {
 
     private void FixedUpdate() {
         if(RoundOn) {
+            ComputeScore();
             PlayerControls();
             CreateTail();
             CheckCollision();
-            ComputeScore();
         }
     }
 
@@ -344,7 +344,8 @@ public class GameController : MonoBehaviour {
     }
 
     private void ComputeScore() {
-
+        score = pickupsGot * scorePickupsDamping + (gameLength - timeRemaining) * scoreTimeDamping +
+                (lastMovementTime - timeRemaining) * scoreMouseDamping;
     }
 
     private IEnumerator AccelerateToFullSpeed() {
