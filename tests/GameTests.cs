@@ -122,20 +122,14 @@ public class GameTests {
         Assert.DoesNotContain("Crashed", GUI.lines);
     }
 
-    [Fact]
-    public void WithNoShieldHittingABlockEndsTheRoundAsCrashed() {
+    [Theory]
+    [InlineData("Field Piece(Clone)", "Crashed")]
+    [InlineData("Tail Piece(Clone)", "Success")]
+    public void WithNoShieldABlockCrashesAndTheFirstTailBlockClosesTheLoop(string ahead, string ending) {
         Begin();
-        Face(InPlay("Field Piece(Clone)")[0].transform);
+        Face(InPlay(ahead)[0].transform);
         Program.Play("1");
-        Assert.Equal("Crashed", GUI.lines.Last());
-    }
-
-    [Fact]
-    public void FlyingBackIntoTheFirstTailBlockEndsTheRoundAsSuccess() {
-        Begin();
-        Face(InPlay("Tail Piece(Clone)")[0].transform);
-        Program.Play("1");
-        Assert.Equal("Success", GUI.lines.Last());
+        Assert.Equal(ending, GUI.lines.Last());
     }
 
     [Fact]

@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace UnityEngine {
     public static class Engine {
-        public const float step = 0.02f;
+        private const float step = 0.02f;
         public static List<GameObject> objects = new List<GameObject>(); // the scene, in the order the objects were made
         private static int frame;
         private static List<Coroutine> coroutines = new List<Coroutine>();
