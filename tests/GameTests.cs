@@ -26,6 +26,13 @@ public class GameTests {
         Program.Play("200");
     }
 
+    // A frame in which Unity ran no physics step: the player's FixedUpdate does not see it.
+    private static void WithNoPhysicsStep(string line) {
+        Game.enabled = false;
+        Program.Play(line);
+        Game.enabled = true;
+    }
+
     // Just short of it, so the ray of the next step reaches it.
     private static void Face(Transform target) {
         Player.position = target.position - Player.forward * (target.localScale.x / 2 + 0.7f);
@@ -53,6 +60,9 @@ public class GameTests {
     [Fact]
     public void ThePlayerFliesForwardTheMouseTurnsItAndAAndDRollIt() {
         Begin();
+        WithNoPhysicsStep("a");
+        Program.Play("a");
+        Assert.Equal(0, Player.eulerAngles.z);
         float z = Player.position.z;
         Program.Play("10 a");
         Assert.True(Player.position.z > z);
@@ -98,13 +108,22 @@ public class GameTests {
         Assert.Contains("Shields: 1\nBrakes (S): 1", Shown);
     }
 
-    [Fact]
-    public void HoldingSBrakesWhileBrakesLastMarksTheTailAndTheSpeedComesBack() {
+    [Theory]
+    [InlineData(SpeedControl.PickupsAccelerate)]
+    [InlineData(SpeedControl.PlayerControlled)]
+    public void HoldingSBrakesWhileBrakesLastMarksTheTailAndTheSpeedComesBack(SpeedControl speedControl) {
+        Game.speedControl = speedControl;
+        Game.speed = Game.startingSpeed;
         Begin();
         GameController.nBrake = 2;
         Program.Play("20 s");
         Assert.Equal(0, Game.speed);
         Assert.Contains(InPlay("Tail Piece(Clone)"), piece => piece.renderer.sharedMaterial == Game.brakesTailMat);
+        Program.Play("200");
+        Assert.Equal(Game.startingSpeed, Game.speed);
+        GameController.nBrake = 1;
+        Program.Play("5 s");
+        WithNoPhysicsStep("1");
         Program.Play("200");
         Assert.Equal(Game.startingSpeed, Game.speed);
     }

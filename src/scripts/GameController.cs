@@ -119,6 +119,7 @@ public class GameController : MonoBehaviour {
         roundStarted = true;
         roundOver = false;
         lastMovementTime = gameLength;
+        fullSpeed = speed;
 
         if(speedControl == SpeedControl.PickupsAccelerate) {
             fullSpeed = startingSpeed;
@@ -207,6 +208,9 @@ public class GameController : MonoBehaviour {
 
     private void Update() {
         if(RoundOn) {
+            if(Input.GetKeyUp(KeyCode.Space) && Time.time - startTime > 1)
+                EndRound(Conclusion.GiveUp);
+
             timeRemaining = gameLength -Time.time + startTime;
 
             if(timeRemaining < 0) {
@@ -220,9 +224,6 @@ public class GameController : MonoBehaviour {
     }
 
     private void PlayerControls() {
-        if(Input.GetKeyUp(KeyCode.Space) && Time.time - startTime > 1)
-            EndRound(Conclusion.GiveUp);
-
         if(Input.GetKey("s")) {
             if(nBrake > 0)
                 ApplyBrakes();
@@ -231,16 +232,16 @@ public class GameController : MonoBehaviour {
                 ReleaseBrakes();
             }
         }
-        else if(Input.GetKeyUp("s"))
+        else if(braking)
             ReleaseBrakes();
 
         float newRoll = 0;
 
-        if(Input.GetKeyDown("a"))
+        if(Input.GetKey("a") && startRollPos == 0)
             startRollPos = Time.time;
         else if(Input.GetKey("a"))
             newRoll = Mathf.Lerp(0, rollPower, (Time.time - startRollPos) / rollLerpTime);
-        else if(Input.GetKeyUp("a")) {
+        else if(startRollPos != 0) {
             startRollPos = 0;
             endRollPos = Time.time;
         }
@@ -254,11 +255,11 @@ public class GameController : MonoBehaviour {
             }
         }
 
-        if(Input.GetKeyDown("d"))
+        if(Input.GetKey("d") && startRollNeg == 0)
             startRollNeg = Time.time;
         else if(Input.GetKey("d"))
             newRoll = Mathf.Lerp(0, -rollPower, (Time.time - startRollNeg) / rollLerpTime);
-        else if(Input.GetKeyUp("d")) {
+        else if(startRollNeg != 0) {
             startRollNeg = 0;
             endRollNeg = Time.time;
         }
